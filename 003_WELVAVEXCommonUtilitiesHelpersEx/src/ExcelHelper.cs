@@ -113,6 +113,14 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             EPPlusExtensionMethods.AddList(sheet, 1, 2, list, sheetOptions.ReplaceUnderscoresInHeaders);
         }
 
+        /// <summary>
+        /// A titled sheet from a list with the default sheet options.
+        /// </summary>
+        public void CreateSheet<T>(string sheetName, string title, List<T> list)
+        {
+            CreateSheet(sheetName, title, list, new SheetOptions());
+        }
+
         public void CreateSheet<T>(string sheetName, List<T> list, SheetOptions sheetOptions)
         {
             // Without a title the data starts at A1.

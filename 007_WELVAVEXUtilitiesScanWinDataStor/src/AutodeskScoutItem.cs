@@ -212,6 +212,36 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
         public String DIDv2 { get; set; }
 
         /// <summary>
+        /// IP address of the device
+        /// </summary>
+        [Description("IP_Address")]
+        public String IP_Address { get; set; }
+
+        /// <summary>
+        /// Scan status or product description
+        /// </summary>
+        [Description("Description")]
+        public String Description { get; set; }
+
+        /// <summary>
+        /// Operators of the product
+        /// </summary>
+        [Description("Operators")]
+        public String Operators { get; set; }
+
+        /// <summary>
+        /// ADLM organisation or user name
+        /// </summary>
+        [Description("ADLM_User_Name")]
+        public String ADLM_User_Name { get; set; }
+
+        /// <summary>
+        /// ADLM node or product number
+        /// </summary>
+        [Description("ADLM_Node_ID")]
+        public String ADLM_Node_ID { get; set; }
+
+        /// <summary>
         /// Determine if this instance is equal to another of the same type.
         /// </summary>
         public Boolean Equals(AutodeskScoutItem other)
@@ -253,6 +283,11 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 && MD5_Hash == other.MD5_Hash
                 && DIDv1 == other.DIDv1
                 && DIDv2 == other.DIDv2
+                && IP_Address == other.IP_Address
+                && Description == other.Description
+                && Operators == other.Operators
+                && ADLM_User_Name == other.ADLM_User_Name
+                && ADLM_Node_ID == other.ADLM_Node_ID
                 )
             {
                 // Yep, they're equal. Return true.
@@ -328,6 +363,11 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                        + (MD5_Hash ?? String.Empty).GetHashCode()
                        + (DIDv1 ?? String.Empty).GetHashCode()
                        + (DIDv2 ?? String.Empty).GetHashCode()
+                       + (IP_Address ?? String.Empty).GetHashCode()
+                       + (Description ?? String.Empty).GetHashCode()
+                       + (Operators ?? String.Empty).GetHashCode()
+                       + (ADLM_User_Name ?? String.Empty).GetHashCode()
+                       + (ADLM_Node_ID ?? String.Empty).GetHashCode()
                     ;
             }
         }

@@ -5,7 +5,6 @@ using WELVAVEX.Common.Logger;
 using WELVAVEX.Common.Logger.Enums;
 using WELVAVEX.Common.Utilities.Helpers;
 using WELVAVEX.Common.Utilities.Helpers.ExcelHelper;
-using WELVAVEX.Utilities.ScanWin.Common.Helpers;
 using WELVAVEX.Utilities.ScanWin.Common.Model;
 
 namespace WELVAVEX.Utilities.ScanWin.Data_Store

@@ -25,10 +25,10 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                                 select new AutodeskScoutItem
                                 {
                                     PC_Name = c.Name,
-                                    Domain = c.Domain,
-                                    Query_Date = c.LastScanDate,
-                                    User = c.Hardware.LastLoggedInUser,
-                                    IP_Address = c.IPInfo.IPAddress,
+                                    Domain = c.Hardware.Domain,
+                                    Query_Date = c.LastSuccessfulScan.ToXmlDateTimeString(),
+                                    User = c.Hardware.User,
+                                    IP_Address = c.Hardware.IpAddress,
                                     Description = !c.HasRecentSuccessfulScan ? "Scan Failed" : "Successful"
                                 };
 
@@ -56,7 +56,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 autodeskList.AddRange(prodItems);
 
                 //CREATE Scout "Subscription" Row
-                var subItems = _computers.Where(c => c.LastScanDate >= dateMinus90)
+                var subItems = _computers.Where(c => c.LastSuccessfulScan >= dateMinus90)
                                          .OrderBy(c => c.Name)
                                          .SelectMany(c => from s in c.Subscriptions
                                                           select new
@@ -106,12 +106,12 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 //CREATE Scout "Network-License" Row
 
                 var networkItems = from c in _computers
-                                   where c.LastScanDate >= dateMinus90 && c.LicenceServer.ServerName != null
+                                   where c.LastSuccessfulScan >= dateMinus90 && c.LicenceServer.ServerName != null
                                    orderby c.Name
                                    select new
                                    {
                                        Name = c.Name,
-                                       Domain = c.Domain,
+                                       Domain = c.Hardware.Domain,
                                        LastSuccessfulScan = c.LastSuccessfulScan.ToXmlDateTimeString(),
                                        Product = c.LicenceServer.LicenceFile
                                    };
@@ -131,7 +131,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 }
 
                 //CREATE ScoutItem "ADLM" ROW
-                var adlmItems = _computers.Where(c => c.LastScanDate >= dateMinus90)
+                var adlmItems = _computers.Where(c => c.LastSuccessfulScan >= dateMinus90)
                                           .OrderBy(c => c.Name)
                                           .SelectMany(c => from a in c.AutodeskLicences
                                                            select new
@@ -169,14 +169,14 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 }
 
                 //CREATE ScoutItem Process-History Rows
-                var historyItems = _computers.Where(c => c.LastScanDate >= dateMinus90)
+                var historyItems = _computers.Where(c => c.LastSuccessfulScan >= dateMinus90)
                                              .OrderBy(c => c.Name)
                                              .SelectMany(c => from apps in c.AutodeskProcessHistory
                                                               where !(apps.Product.StartsWith("Inventor3D Exporter") || apps.Product.StartsWith("Inventor Publisher"))
                                                               select new
                                                               {
                                                                   Name = c.Name,
-                                                                  Domain = c.Domain,
+                                                                  Domain = c.Hardware.Domain,
                                                                   LastSuccessfulScan = c.LastSuccessfulScan.ToXmlDateTimeString(),
                                                                   Product = apps.ProductName,
                                                                   LastUsed = apps.LastRun,
@@ -205,7 +205,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
                 }
 
-                var max = _computers.Where(c => !c.Name.Equals(Settings.AD_Host_Computer)).Max(c => c.LastScanDate);
+                var max = _computers.Where(c => !c.Name.Equals(Settings.AD_Host_Computer)).Max(c => c.LastSuccessfulScan);
 
                 if (max != null)
                 {
@@ -242,13 +242,13 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 }
 
 
-                var administration = _computers.Where(c => c.LastScanDate >= dateMinus90)
+                var administration = _computers.Where(c => c.LastSuccessfulScan >= dateMinus90)
                                                .OrderBy(c => c.Name)
                                                .SelectMany(c => from admin in c.AutodeskSuite.AutodeskAdministrationItems
                                                                 select new AutodeskScoutItem
                                                                 {
                                                                     PC_Name = c.Name,
-                                                                    Domain = c.Domain,
+                                                                    Domain = c.Hardware.Domain,
                                                                     Source = "Administration",
                                                                     ADLM_User_Name = admin.Org,
                                                                     ADLM_Data = admin.Value,
@@ -258,13 +258,13 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
                 autodeskList.AddRange(administration);
 
-                var serialit = _computers.Where(c => c.LastScanDate >= dateMinus90)
+                var serialit = _computers.Where(c => c.LastSuccessfulScan >= dateMinus90)
                                          .OrderBy(c => c.Name)
                                          .SelectMany(c => from sn in c.AutodeskSuite.AutodeskProductKeys
                                                           select new AutodeskScoutItem()
                                                           {
                                                               PC_Name = c.Name,
-                                                              Domain = c.Domain,
+                                                              Domain = c.Hardware.Domain,
                                                               Source = "Serialit",
                                                               ADLM_User_Name = sn.Org,
                                                               ADLM_Data = sn.Type,

@@ -4,7 +4,6 @@ using WELVAVEX.Common.Xml.AuditData;
 using WELVAVEX.Common.Xml.Writers;
 using WELVAVEX.Common.Logger;
 using WELVAVEX.Utilities.ScanWin.Common.Model;
-using WELVAVEX.Utilities.ScanWin.Data_Store.Properties;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,6 +11,8 @@ using System.Linq;
 
 namespace WELVAVEX.Utilities.ScanWin.Data_Store
 {
+    using Common = WELVAVEX.Common;
+
     /// <summary>
     /// Class for generating Excel reports
     /// </summary>

@@ -8,23 +8,14 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
     using System.Linq;
     using System.Xml.Serialization;
 
-    using WELVAVEX.Common.Exceptions;
     using WELVAVEX.Common.Logger;
     using WELVAVEX.Common.Logger.Enums;
-    using WELVAVEX.Common.Utilities.Enumerations;
     using WELVAVEX.Common.Utilities.Helpers;
     using WELVAVEX.Utilities.ScanWin.Common;
-    using WELVAVEX.Utilities.ScanWin.Common.Exceptions;
-    using WELVAVEX.Utilities.ScanWin.Common.Helpers;
-    using WELVAVEX.Utilities.ScanWin.Common.Interfaces;
     using WELVAVEX.Utilities.ScanWin.Common.Model;
     using WELVAVEX.Utilities.ScanWin.Common.Model.Enums;
-    using WELVAVEX.Utilities.ScanWin.Common.Providers;
-    using WELVAVEX.Utilities.ScanWin.Data_Store.Interfaces;
-    using WELVAVEX.Utilities.ScanWin.Data_Store.Serialize;
 
     using Computer = WELVAVEX.Utilities.ScanWin.Common.Model.Computer;
-    using SaveMode = WELVAVEX.Utilities.ScanWin.Data_Store.Enums.SaveMode;
     using FileInformation = Common.Model.FileInformation;
     using WELVAVEX.Common.Utilities.Helpers.ExcelHelper;
 

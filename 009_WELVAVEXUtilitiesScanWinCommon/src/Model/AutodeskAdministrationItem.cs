@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class AutodeskAdministrationItem
+    {
+        public string Org { get; set; }
+        public string Value { get; set; }
+        public string XPath { get; set; }
+    }
+}

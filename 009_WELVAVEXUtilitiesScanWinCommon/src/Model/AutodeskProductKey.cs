@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class AutodeskProductKey
+    {
+        public string Org { get; set; }
+        public string Type { get; set; }
+        public string ProductNumber { get; set; }
+        public string SerialNumber { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class DataStoreLogItem
+    {
+        public DateTime TimeStamp { get; set; }
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class EnvironmentVariable
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+}

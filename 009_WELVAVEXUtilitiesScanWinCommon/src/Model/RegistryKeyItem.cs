@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class RegistryKeyItem
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+        public string Key { get; set; }
+        public string Publisher { get; set; }
+        public string Package { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace WELVAVEX.Utilities.ScanWin.Common.Model
+{
+    public class Tpm
+    {
+        public bool? IsPresent { get; set; }
+        public string Spec { get; set; }
+    }
+}
