@@ -249,6 +249,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                         discoveredDevice.OperatingSystemServicePack = result.GetStringProperty("OperatingSystemServicePack");
                         discoveredDevice.CreatedDate = result.GetDateTimeProperty("WhenCreated");
                         discoveredDevice.Location = result.GetStringProperty("Location");
+                        discoveredDevice.Description = result.GetStringProperty("description");
                         discoveredDevice.DistinguishedName = result.GetStringProperty("distinguishedName");
 
                         // Check to see if the device is enabled or disabled
