@@ -24,6 +24,22 @@ namespace ScanWin.Tests
             return DataStore.Instance;
         }
 
+        /// <summary>
+        /// Clears every option that a switch sets, as a run with no switches has them.
+        /// </summary>
+        public static Options NoSwitches()
+        {
+            var options = Options.Instance;
+            foreach (var property in typeof(Options).GetProperties())
+            {
+                if (!property.Name.StartsWith("AppSetting_") && property.CanWrite && property.GetIndexParameters().Length == 0)
+                {
+                    property.SetValue(options, property.PropertyType == typeof(bool) ? (object)false : null);
+                }
+            }
+            return options;
+        }
+
         public static string Path(string name) => System.IO.Path.Combine(Folder, name);
     }
 }

@@ -33,15 +33,19 @@ namespace WELVAVEX.Common.Utilities.Helpers
             }
         }
 
+        /// <summary>
+        /// This computer's fully qualified name as its own name resolves, else its host name.
+        /// </summary>
         public static string GetLocalComputerFqdn()
         {
-            var properties = IPGlobalProperties.GetIPGlobalProperties();
-            if (string.IsNullOrEmpty(properties.DomainName) || properties.HostName.EndsWith("." + properties.DomainName, StringComparison.InvariantCultureIgnoreCase))
+            try
             {
-                return properties.HostName;
+                return Dns.GetHostEntry(Dns.GetHostName()).HostName;
             }
-
-            return properties.HostName + "." + properties.DomainName;
+            catch (SocketException)
+            {
+                return Dns.GetHostName();
+            }
         }
 
         public static bool IsIpAddress(string value)
