@@ -315,7 +315,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
         /// </summary>
         public override Int32 GetHashCode()
         {
-            // The 33 field hashes are added up, and the sum easily passes the Int32 range.
+            // The 38 field hashes are added up, and the sum easily passes the Int32 range.
             // Unchecked makes it wrap instead of throwing an OverflowException when the project
             // compiles with overflow checking on. For example, Int32.MaxValue + 1 wraps to
             // Int32.MinValue. Without this block, hashing could fail on ordinary items whenever
