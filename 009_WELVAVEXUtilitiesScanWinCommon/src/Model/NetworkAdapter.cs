@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace WELVAVEX.Utilities.ScanWin.Common.Model
 {
     public class NetworkAdapter

@@ -1,4 +1,3 @@
-using System;
 using WELVAVEX.Utilities.ScanWin.Common.Model.Enums;
 
 namespace WELVAVEX.Utilities.ScanWin.Common.Model
