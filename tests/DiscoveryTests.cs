@@ -123,9 +123,11 @@ namespace ScanWin.Tests
             Assert.True(new Discovery().DiscoverDevices());
 
             var devices = DiscoveredDevicesModel.Instance.DiscoveredDevices.OrderBy(d => d.Name).ToList();
-            Assert.Equal(new[] { "PC-ALPHA", "SRV-BETA" }, devices.Select(d => d.Name));
+            Assert.Equal(new[] { "PC-ALPHA.scantest", "SRV-BETA.scantest" }, devices.Select(d => d.Name));
+            Assert.False(Logged("GetFQDN"));
             var beta = devices[1];
             Assert.Equal(DiscoverySourceType.AD, beta.DiscoverySource);
+            Assert.Equal("scantest", beta.DnsDomain);
             Assert.Equal("Windows Server 2019 Standard", beta.OperatingSystem);
             Assert.Equal("10.0 (17763)", beta.OperatingSystemVersion);
             Assert.Equal("none", beta.OperatingSystemServicePack);
@@ -135,9 +137,10 @@ namespace ScanWin.Tests
             Assert.Equal("2", Statistic("Computers from Active Directory"));
 
             var listed = File.ReadAllLines(TestStore.Path("AD_Computers.txt"));
-            Assert.Equal(new[] { "PC-ALPHA", "SRV-BETA" }, listed.Where(l => !l.StartsWith("#")));
+            Assert.Equal(new[] { "PC-ALPHA.scantest", "SRV-BETA.scantest" }, listed.Where(l => !l.StartsWith("#")));
 
-            var stored = WELVAVEX.Utilities.ScanWin.Data_Store.DataStore.Instance.GetComputer("SRV-BETA", null, null);
+            var stored = WELVAVEX.Utilities.ScanWin.Data_Store.DataStore.Instance.GetComputer("SRV-BETA.scantest", null, null);
+            Assert.Equal("scantest", stored.Hardware.Domain);
             Assert.Equal("Licence server", stored.ActiveDirectory.Description);
             Assert.Equal("CN=SRV-BETA,DC=scantest", stored.ActiveDirectory.DistinguishedName);
             Assert.Equal("Windows Server 2019 Standard", stored.Hardware.OperatingSystem);
