@@ -39,5 +39,14 @@ namespace ScanWin.Tests
             Assert.False(new SecureAppKey { IsPerpetual = true }.IsValid("ScanWin"));
             Assert.False(new SecureAppKey { Product = "ScanWin", Expiry = DateTime.UtcNow.AddDays(-2) }.IsValid("ScanWin"));
         }
+
+        [Fact]
+        public void TextComesBackWholeThroughTheKeyFileEncryption()
+        {
+            var cipher = SecureAppEncryptionHelper.EncryptString("Drawing office, 3 seats");
+
+            Assert.NotEqual("Drawing office, 3 seats", cipher);
+            Assert.Equal("Drawing office, 3 seats", SecureAppEncryptionHelper.DecryptString(cipher));
+        }
     }
 }

@@ -18,6 +18,13 @@ namespace WELVAVEX.Common.SecureApp
 
         private static readonly byte[] _salt = Encoding.ASCII.GetBytes("SALT_PLACEHOLDER");
 
+        static SecureAppEncryptionHelper()
+        {
+            // Mono's CryptoConfig lacks the algorithm name that Aes.Create is asked for below;
+            // .NET Framework maps it to the same class.
+            CryptoConfig.AddAlgorithm(typeof(AesCryptoServiceProvider), "AesCryptoServiceProvider");
+        }
+
         /// <summary>
         /// Encrypts the string and returns it. 
         /// </summary>

@@ -1,4 +1,3 @@
-using System.Security.Cryptography;
 using WELVAVEX.Common.SecureApp;
 
 namespace WELVAVEX.Common.Utilities.Helpers
@@ -9,13 +8,6 @@ namespace WELVAVEX.Common.Utilities.Helpers
     /// </summary>
     public static class EncryptionHelper
     {
-        static EncryptionHelper()
-        {
-            // Mono's CryptoConfig lacks the algorithm name that SecureAppEncryptionHelper asks
-            // Aes.Create for; .NET Framework maps it to the same class.
-            CryptoConfig.AddAlgorithm(typeof(AesCryptoServiceProvider), "AesCryptoServiceProvider");
-        }
-
         public static string EncryptString(string plainText)
         {
             return string.IsNullOrEmpty(plainText) ? plainText : SecureAppEncryptionHelper.EncryptString(plainText);
