@@ -17,6 +17,7 @@ namespace ScanWin.Tests
         private static Options Start()
         {
             TestStore.Fresh();
+            MessagesAndStatistics.Instance.Clear();
             return TestStore.NoSwitches();
         }
 
