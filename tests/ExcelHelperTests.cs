@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using OfficeOpenXml;
+using OfficeOpenXml.Drawing;
 using WELVAVEX.Common.Utilities.Helpers.ExcelHelper;
 using Xunit;
 
@@ -63,6 +66,48 @@ namespace ScanWin.Tests
             using (var package = new ExcelPackage(new FileInfo(locked), "open-sesame"))
             {
                 Assert.Equal("pin", package.Workbook.Worksheets["Parts"].Cells[2, 1].Text);
+            }
+        }
+
+        [Fact]
+        public void UnevenRecordsSeveralTablesAndDrawingsOnOneSheet()
+        {
+            var file = Path.Combine(TestFolder.Create(), "mixed.xlsx");
+            var picture = Path.Combine(Path.GetDirectoryName(file), "dot.png");
+            using (var bitmap = new Bitmap(4, 4)) bitmap.Save(picture, ImageFormat.Png);
+
+            var excel = new ExcelHelper(file, false);
+            excel.CreateSheet("Parts", new List<Dictionary<string, object>>
+            {
+                new Dictionary<string, object> { { "Name", "bolt" }, { "Count", 3 }, { "Note", null } },
+                new Dictionary<string, object> { { "Count", "5" }, { "Name", "nut" }, { "Note", "loose" } }
+            }, new SheetOptions());
+            excel.CreateSheet("Plain", new SheetOptions());
+            excel.AddRow("Plain", new List<object> { "Host", "Port" });
+            excel.Save();
+
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = package.Workbook.Worksheets["Parts"];
+                sheet.AddList(5, 1, new List<string> { "a" });
+                sheet.AddList(5, 4, new List<string> { "b" });
+                sheet.AddImage(12, 1, picture);
+                sheet.AddImage(2, 11, picture);
+                sheet.AddCustomShape(12, 1, eShapeStyle.Rect, "one");
+                sheet.AddCustomShape(2, 11, eShapeStyle.Rect, "two");
+                package.Save();
+            }
+
+            var read = new ExcelHelper(file, true);
+            var parts = read.GetWorksheetAsObjects<Part>("Parts").ToList();
+            Assert.Equal(new[] { "bolt/3", "nut/5" }, parts.Select(p => p.Name + "/" + p.Count));
+            Assert.Equal(new[] { "Host", "Port" }, read.GetColumnNames("Plain", true));
+            using (var package = new ExcelPackage(new FileInfo(file)))
+            {
+                var sheet = package.Workbook.Worksheets["Parts"];
+                Assert.Equal(3, sheet.Tables.Count);
+                Assert.Equal(4, sheet.Drawings.Count);
+                Assert.Equal("loose", sheet.Cells[3, 3].Text);
             }
         }
     }

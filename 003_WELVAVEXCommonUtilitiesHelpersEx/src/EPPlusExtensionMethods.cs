@@ -32,9 +32,9 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
         public static ExcelPicture AddImage(this ExcelWorksheet ws, int columnIndex, int rowIndex, string filePath)
         {
             Bitmap image = new Bitmap(filePath);
-            // The drawing name joins row and column with no separator, so row 1 column 12 and row
-            // 11 column 2 both give "pic112" and clash.
-            ExcelPicture excelImage = ws.Drawings.AddPicture("pic" + rowIndex.ToString() + columnIndex.ToString(), image);
+            // The drawing name separates row and column, so row 1 column 12 ("pic1_12") and row 11
+            // column 2 ("pic11_2") do not clash.
+            ExcelPicture excelImage = ws.Drawings.AddPicture("pic" + rowIndex.ToString() + "_" + columnIndex.ToString(), image);
 
             excelImage.From.Column = columnIndex;
             excelImage.From.Row = rowIndex;
@@ -43,6 +43,7 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
 
             // The size is fixed at 100 by 100, whatever size the source bitmap has.
             excelImage.SetSize(100, 100);
+            image.Dispose();
             return excelImage;
         }
 
@@ -63,9 +64,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
         /// <param name="text">The text you want to be displayed on the shape you are creating.</param>
         public static ExcelShape AddCustomShape(this ExcelWorksheet ws, int columnIndex, int rowIndex, eShapeStyle shapeStyle, string text)
         {
-            // The "cs" name is built the same way as the image name, so it has the same row and
-            // column collisions.
-            ExcelShape shape = ws.Drawings.AddShape("cs" + rowIndex.ToString() + columnIndex.ToString(), shapeStyle);
+            // The "cs" name is built the same way as the image name, row and column apart.
+            ExcelShape shape = ws.Drawings.AddShape("cs" + rowIndex.ToString() + "_" + columnIndex.ToString(), shapeStyle);
             shape.From.Column = columnIndex;
             shape.From.Row = rowIndex;
 
@@ -154,13 +154,13 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
 
         private static Dictionary<string, Type> GetColumns(List<Dictionary<string, object>> data, bool replaceUnderscores = true)
         {
-            // Column names and types come only from the first record. A null value there throws on
-            // GetType, and keys that only later records have get no header.
+            // Column names and types come only from the first record. A null value there gives an
+            // object column, and keys that only later records have get no header.
             var listHeadings = data[0];
             if (!replaceUnderscores)
-                return listHeadings.ToDictionary(x => x.Key, x => x.Value.GetType());
+                return listHeadings.ToDictionary(x => x.Key, x => x.Value?.GetType() ?? typeof(object));
             else
-                return listHeadings.ToDictionary(x => x.Key.Replace('_', ' '), x => x.Value.GetType());
+                return listHeadings.ToDictionary(x => x.Key.Replace('_', ' '), x => x.Value?.GetType() ?? typeof(object));
         }
 
         private static void AddHeaders(ExcelWorksheet ws, int rowIndex, int columnIndex, IEnumerable<string> headers)
@@ -207,11 +207,11 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             {
                 var itemStartColumnIndex = columnIndex;
 
-                // Values are written in each dictionary's own order. Records whose keys come in a
-                // different order or count from the first record will not line up with the
-                // headers.
-                foreach (var property in item.Values)
+                // Values are looked up by the first record's keys, the headers' order, so each
+                // lands under its own header; a key the record lacks leaves its cell empty.
+                foreach (var key in data[0].Keys)
                 {
+                    item.TryGetValue(key, out var property);
                     ws.Cells[itemStartRowIndex, itemStartColumnIndex++].Value = property.ConvertValue();
                 }
                 itemStartRowIndex++;
@@ -256,9 +256,9 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             // The range spans the header row plus rowCount data rows. For example, rowIndex 1 with
             // 3 records gives rows 1 to 4.
             ExcelRange rg = worksheet.Cells[rowIndex, columnIndex, rowIndex + rowCount, colIndexTo];
-            // The table name comes from the sheet name alone, so adding a second table to the same
-            // sheet reuses that name.
-            var tabName = CreateSafeTableName(worksheet.Name + "_Table");
+            // The table name comes from the sheet name; a second table on the same sheet also
+            // takes the count of tables already there, e.g. "Parts_Table1".
+            var tabName = CreateSafeTableName(worksheet.Name + "_Table" + (worksheet.Tables.Count > 0 ? worksheet.Tables.Count.ToString() : ""));
             var tab = worksheet.Tables.Add(rg, tabName);
             tab.TableStyle = TableStyles.Medium2;
 
@@ -366,10 +366,9 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                         {
                             if (!string.IsNullOrWhiteSpace(val?.ToString()))
                             {
-                                // This unboxing cast assumes every row holds a double wherever the
-                                // first data row did. A text or other value in a later row throws
-                                // InvalidCastException.
-                                var dbl = (double)val;
+                                // A later row may hold the number as text where the first data
+                                // row held a double, so the value is converted, not unboxed.
+                                var dbl = Convert.ToDouble(val, CultureInfo.InvariantCulture);
                                 // The int cast truncates toward zero, so 2.9 becomes 2.
                                 if (prop.PropertyType == typeof(int))
                                     prop.SetValue(tnew, (int)dbl);
@@ -452,9 +451,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                 return null;
             }
 
-            // A string that fails to parse yields false, not null.
-            bool.TryParse(resultString, out var result);
-            return result;
+            // A string that fails to parse yields null.
+            return bool.TryParse(resultString, out var result) ? result : (bool?)null;
         }
 
         public static int? GetIntValue(this IDictionary<string, object> expando, string value)
@@ -476,10 +474,9 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                 return null;
             }
 
-            // A string that fails to parse yields 0, not null. Boxed long or double values give
+            // A string that fails to parse yields null. Boxed long or double values give
             // null, because the as-cast matches only int.
-            int.TryParse(resultString, out var result);
-            return result;
+            return int.TryParse(resultString, out var result) ? result : (int?)null;
         }
 
         public static long? GetLongValue(this IDictionary<string, object> expando, string value)
@@ -501,9 +498,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                 return null;
             }
 
-            // A string that fails to parse yields 0.
-            long.TryParse(resultString, out var result);
-            return result;
+            // A string that fails to parse yields null.
+            return long.TryParse(resultString, out var result) ? result : (long?)null;
         }
 
         public static Guid? GetGuidValue(this IDictionary<string, object> expando, string value)
@@ -525,9 +521,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                 return null;
             }
 
-            // A string that fails to parse yields Guid.Empty.
-            Guid.TryParse(resultString, out var result);
-            return result;
+            // A string that fails to parse yields null.
+            return Guid.TryParse(resultString, out var result) ? result : (Guid?)null;
         }
 
         public static DateTime? GetDateTimeValue(this IDictionary<string, object> expando, string value)
@@ -550,10 +545,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
                 return null;
             }
 
-            // The string is parsed with the invariant culture. A failed parse yields
-            // DateTime.MinValue, not null.
-            DateTime.TryParse(resultString, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result);
-            return result;
+            // The string is parsed with the invariant culture. A failed parse yields null.
+            return DateTime.TryParse(resultString, CultureInfo.InvariantCulture, DateTimeStyles.None, out var result) ? result : (DateTime?)null;
         }
         #endregion
 

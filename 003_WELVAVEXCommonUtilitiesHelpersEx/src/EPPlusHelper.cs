@@ -157,7 +157,7 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             var columnNames = new List<string>();
 
             var currentWorksheet = this.Package.Workbook.Worksheets[sheetName];
-            if (currentWorksheet == null || !currentWorksheet.Tables.Any()) throw new ArgumentException("Worksheet not found: " + sheetName);
+            if (currentWorksheet == null) throw new ArgumentException("Worksheet not found: " + sheetName);
             if (currentWorksheet.Dimension == null) throw new ArgumentException("No dimensions found in worksheet: " + sheetName);
             
             // One name is returned per column of the used range. A column without a header, or

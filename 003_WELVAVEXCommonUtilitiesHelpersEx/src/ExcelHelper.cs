@@ -14,6 +14,7 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
     public class ExcelHelper
     {
         private readonly EPPlusHelper _epp;
+        private static bool _assemblyResolverRegistered;
 
         public ExcelHelper(string filename, bool loadExisting)
         {
@@ -62,11 +63,12 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
         }
 
         /// <summary>
-        /// Each constructor call adds another handler to the AppDomain, so handlers accumulate when
-        /// many helpers are created.
+        /// The first constructor call adds the handler to the AppDomain; later calls add none.
         /// </summary>
         private static void RegisterAssemblyResolver()
         {
+            if (_assemblyResolverRegistered) return;
+            _assemblyResolverRegistered = true;
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
                 // The resource name is the executing assembly's simple name, a dot, then the
