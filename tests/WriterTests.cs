@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using WELVAVEX.Common.Xml.AuditData;
 using WELVAVEX.Common.Xml.AuditData.InstallSummary;
@@ -62,13 +64,23 @@ namespace ScanWin.Tests
             var file = NewFile();
             var w = new MsiWriter();
             w.Open(file, "ScanWin");
-            w.WriteRecord(new MsiDataRecord { ComputerName = "PC1", BusinessUnitPath = "A", Publisher = "Autodesk", Product = "AutoCAD", Version = "24", Tags = new List<string> { "cad", "design" } });
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                w.WriteRecord(new MsiDataRecord { ComputerName = "PC1", BusinessUnitPath = "A", Publisher = "Autodesk", Product = "AutoCAD", Version = "24", Tags = new List<string> { "cad", "design" }, InstallDate = new DateTime(2024, 3, 5) });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             w.WriteRecord(new MsiDataRecord { ComputerName = "PC2", BusinessUnitPath = "B", Publisher = "Autodesk", Product = "Revit", Version = "24", Tags = new List<string> { "design" } });
             w.Close();
 
             var xml = XDocument.Load(file);
             Assert.Equal("A:PC1;B:PC2", Groups(xml));
             Assert.Equal(new[] { "1,2", "2" }, xml.Descendants("ARP").Select(a => (string)a.Attribute("Tag")));
+            Assert.Equal("2024-03-05", (string)xml.Descendants("ARP").First().Attribute("InstallDt"));
             Assert.Equal(new[] { "1=cad", "2=design" }, xml.Root.Element("Tags").Elements("Tag").Select(t => (string)t.Attribute("Code") + "=" + (string)t.Attribute("FullName")));
         }
 

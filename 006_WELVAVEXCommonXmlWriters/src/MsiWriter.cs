@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -122,9 +123,8 @@ namespace WELVAVEX.Common.Xml.Writers
 
             if (msiData.InstallDate.HasValue)
             {
-                // No culture is given here, so the date separators follow the current culture,
-                // unlike the invariant dates in the other writers.
-                this.Xr.WriteAttributeString("InstallDt", msiData.InstallDate.Value.ToString("yyyy-MM-dd"));
+                // Written with the invariant culture, like the dates in the other writers.
+                this.Xr.WriteAttributeString("InstallDt", msiData.InstallDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
             }
 
             if (msiData.Tags != null && msiData.Tags.Any())
