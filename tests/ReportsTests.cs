@@ -98,6 +98,13 @@ namespace ScanWin.Tests
         }
 
         [Fact]
+        public void ReportItemsThatDifferOnlyInCaseAreOneRow()
+        {
+            Assert.Single(new[] { new KvpReportItem { Key = "Port", Value = "27000@lic1" }, new KvpReportItem { Key = "PORT", Value = "27000@LIC1" } }.Distinct());
+            Assert.Single(new[] { new ComputerKvpReportItem { Computer = "PC-A", Key = "Server", Value = "lic1" }, new ComputerKvpReportItem { Computer = "pc-a", Key = "server", Value = "LIC1" } }.Distinct());
+        }
+
+        [Fact]
         public void AnEmptyStoreWritesNothing()
         {
             TestStore.Fresh();

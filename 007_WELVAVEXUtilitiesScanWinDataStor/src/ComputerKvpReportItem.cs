@@ -45,7 +45,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
             return Equals(obj as ComputerKvpReportItem);
         }
 
-        // <inheritdoc />
-        public override Int32 GetHashCode() => ClassHelper.QuickHashCode(Computer, Key, Value);
+        // Upper-cased, so items that Equals matches ignoring case share a hash code.
+        public override Int32 GetHashCode() => ClassHelper.QuickHashCode(Computer?.ToUpperInvariant(), Key?.ToUpperInvariant(), Value?.ToUpperInvariant());
     }
 }

@@ -50,7 +50,9 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
             return Equals(obj as KvpReportItem);
         }
 
-        /// <inheritdoc />
-        public override Int32 GetHashCode() => ClassHelper.QuickHashCode(Key, Value);
+        /// <summary>
+        /// Upper-cased, so items that Equals matches ignoring case share a hash code.
+        /// </summary>
+        public override Int32 GetHashCode() => ClassHelper.QuickHashCode(Key?.ToUpperInvariant(), Value?.ToUpperInvariant());
     }
 }
