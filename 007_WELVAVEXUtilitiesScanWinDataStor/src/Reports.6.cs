@@ -30,14 +30,13 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                     return;
                 }
 
-                // This takes the newest LastUsed among computers with usage data scanned after
+                // This takes the oldest LastUsed among computers with usage data scanned after
                 // dateMinus90. It is null when no such computer has any entries.
                 var periodStart = _computers
                     .Where(w => w.HasSoftwareLastUsed &&
                                 w.LastSuccessfulScan > dateMinus90)
                     .SelectMany(s => s.SoftwareLastUsed)
-                    .OrderByDescending(o => o.LastUsed)
-                    .FirstOrDefault()?.LastUsed;
+                    .Min(o => o.LastUsed);
 
                 // Unlike periodStart, this looks at every computer, ignoring usage data and the
                 // cutoff. It is null only for an empty list.

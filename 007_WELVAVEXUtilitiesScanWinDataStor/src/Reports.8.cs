@@ -55,7 +55,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 						AssetsNotInventoried = _computers.Count(w => !w.HasSuccessfulScan),
 						AssetsInventoriedWithErrors = _computers.Count(w => w.HasSuccessfulScan && w.Errors.Exists(x => x.Level == SwLogLevel.Error)),
 						AssetsWithInstalls = _computers.Count(w => w.HasSuccessfulScan && w.HasSoftwareInstall),
-						AssetWithUninstalls = _computers.Count(w => w.HasSoftwareInstall && w.HasSoftwareLogs),
+						AssetWithUninstalls = _computers.Count(w => w.HasSuccessfulScan && w.HasSoftwareLogs),
 						AssetsWithBorrowedLicense = _computers.Count(w => w.HasSiemensClientLicenseBorrowing()),
 						LicenseServersBorrowedCount = _computers.CountSiemensServerLicenseBorrowed(),
 						TeamcenterConsumerViolationsCount = consumerViolationCount,
