@@ -15,6 +15,7 @@ namespace WELVAVEX.Common.Logger
     public class BasicLogger : ILogger, IDisposable
     {
         private static BasicLogger _instance;
+        private static readonly object _instanceLock = new object();
         public event EventHandler<LoggerEventArgs> ScreenMessages;
         private readonly object _lock = new object();
         private readonly MessagesAndStatistics _mas;
@@ -41,11 +42,14 @@ namespace WELVAVEX.Common.Logger
         {
             get
             {
-                if (_instance == null)
+                lock (_instanceLock)
                 {
-                    _instance = new BasicLogger();
+                    if (_instance == null)
+                    {
+                        _instance = new BasicLogger();
+                    }
+                    return _instance;
                 }
-                return _instance;
             }
         }
 
@@ -238,9 +242,12 @@ namespace WELVAVEX.Common.Logger
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            disposedValue = true;
-            _mas.Messages.Clear();
-            _mas.Statistics.Clear();
+            lock (_lock)
+            {
+                disposedValue = true;
+                _mas.Messages.Clear();
+                _mas.Statistics.Clear();
+            }
         }
 
         // This code added to correctly implement the disposable pattern.
