@@ -157,7 +157,8 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                     File.Delete(ADCOMPUTERSFILE);
                 }
 
-                using (DirectorySearcher ds = new DirectorySearcher(GetDirectoryEntry()))
+                using (DirectoryEntry searchRoot = GetDirectoryEntry())
+                using (DirectorySearcher ds = new DirectorySearcher(searchRoot))
                 {
                     // Setting a page size makes the searcher page through results, so a domain
                     // larger than the server's per-query size limit is returned in full.
@@ -181,10 +182,11 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                     ds.PropertiesToLoad.Add("Location");
                     ds.PropertiesToLoad.Add("objectClass");
 
-                    SearchResultCollection results = ds.FindAll();
+                    using SearchResultCollection results = ds.FindAll();
 
-                    // Taken once so every device is aged against the same moment.
-                    DateTime currentDateTime = DateTime.UtcNow;
+                    // Taken once so every device is aged against the same moment, in local time
+                    // like the converted logon times.
+                    DateTime currentDateTime = DateTime.Now;
 
                     foreach (SearchResult result in results)
                     {
@@ -300,11 +302,12 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
             {
                 _logger.LogMessage(LogTo.File, MessageLevel.Error, "DiscoverAD", $"Error: {e.Message.Replace("\r\n", " ")}");
 
+                _computers = new List<string>();
                 return false;
             }
 
-            // Cleared so a second call on the same instance does not write the earlier names
-            // again.
+            // Cleared, here and on error, so a second call on the same instance does not write the
+            // earlier names again.
             _computers = new List<string>(); 
             return true;
         }
