@@ -38,7 +38,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 //Add Product Rows
                 var prodItems = _computers.OrderBy(c => c.Name)
                                           .SelectMany(c => from prod in c.AutodeskSuite.AutodeskProducts.Distinct()
-                                                           where (!prod.ProductFound && (prod.MajorVersion.HasValue && prod.MajorVersion.Value > 2010) && prod.MajorVersion.Value < DateTime.Now.ToOADate())
+                                                           where (!prod.ProductFound && (prod.MajorVersion.HasValue && prod.MajorVersion.Value > 2010) && prod.MajorVersion.Value <= DateTime.Now.Year + 1)
                                                            orderby prod.ComputerName, prod.ProductName, prod.Version
                                                            select new AutodeskScoutItem
                                                            {
