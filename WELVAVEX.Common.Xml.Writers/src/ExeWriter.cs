@@ -29,26 +29,26 @@ namespace WELVAVEX.Common.Xml.Writers
 
             #region Check the OU...
 
-            if (((IAuditDataRecord)exeRec).BusinessUnitPath != this.PrevBu)
+            if (exeRec.BusinessUnitPath != this.PrevBu)
             {
                 isNewBusinessUnit = true;
                 // "@prevBU" is the starting value of PrevBu and means no OU element is open yet,
                 // so there is nothing to close.
                 if (this.PrevBu == "@prevBU")
                 {
-                    this.PrevBu = ((IAuditDataRecord)exeRec).BusinessUnitPath;
+                    this.PrevBu = exeRec.BusinessUnitPath;
                     this.Xr.WriteStartElement("OU");
-                    this.Xr.WriteAttributeString("Path", ((IAuditDataRecord)exeRec).BusinessUnitPath);
+                    this.Xr.WriteAttributeString("Path", exeRec.BusinessUnitPath);
                 }
                 else
                 {
-                    this.PrevBu = ((IAuditDataRecord)exeRec).BusinessUnitPath;
+                    this.PrevBu = exeRec.BusinessUnitPath;
                     // Two end tags close both the open Computer and the open OU before a new OU
                     // starts.
                     this.Xr.WriteEndElement();
                     this.Xr.WriteEndElement();
                     this.Xr.WriteStartElement("OU");
-                    this.Xr.WriteAttributeString("Path", ((IAuditDataRecord)exeRec).BusinessUnitPath);
+                    this.Xr.WriteAttributeString("Path", exeRec.BusinessUnitPath);
                 }
             }
 

@@ -358,10 +358,9 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                         // becomes "base-Report-SoftwareInstalls.csv" and is written beside where
                         // the spreadsheet would have gone.
                         fileName = Path.ChangeExtension(fileName, "csv");
-                        // The cast is needed because the anonymous row type can only be passed on
-                        // as object. The CSV path does not apply the sheet title or options used
-                        // for the workbook.
-                        FileHelpers.ExportAsCSV(fileName, (IEnumerable<object>)query);
+                        // The CSV path does not apply the sheet title or options used for the
+                        // workbook.
+                        FileHelpers.ExportAsCSV(fileName, query);
                     }
                     else
                     {

@@ -46,7 +46,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
             {
                 if (string.IsNullOrEmpty(adcomputersfile))
                 {
-                    adcomputersfile = Path.Combine(((IDataStore)DataStore.Instance).DATASTOREFOLDERPATH, "AD_Computers.txt");
+                    adcomputersfile = Path.Combine(DataStore.Instance.DATASTOREFOLDERPATH, "AD_Computers.txt");
                 }
 
                 return adcomputersfile;

@@ -324,7 +324,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
 
                 count = deviceCount;
 
-                return computers.Any() ? true : false;
+                return computers.Any();
             }
             catch (Exception ex)
             {

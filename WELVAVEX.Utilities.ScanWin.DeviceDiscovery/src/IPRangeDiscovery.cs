@@ -54,7 +54,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                 return;
             }
 
-            _logger.LogMessage(LogTo.File, MessageLevel.Debug, "IPRangeDiscovery", "Discovering devices from IP Range " + ipRange.ToString());
+            _logger.LogMessage(LogTo.File, MessageLevel.Debug, "IPRangeDiscovery", "Discovering devices from IP Range " + ipRange);
 
 
             if (!IPAddressRange.TryParse(ipRange, out var ipAddressRange))
