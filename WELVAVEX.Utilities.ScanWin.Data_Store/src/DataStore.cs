@@ -47,17 +47,17 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
             if (string.IsNullOrEmpty(_options.AppSetting_DataStorePath) ||
                 _options.AppSetting_DataStorePath.Equals("Default", StringComparison.InvariantCultureIgnoreCase))
             {
-                var programDataFolder = AssemblyHelper.GetExecutingAssemblyPath();
-                var programFilesFolder = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
-                var programFilesFolder2 = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                if (programDataFolder.StartsWith(programFilesFolder, StringComparison.InvariantCultureIgnoreCase) || programDataFolder.StartsWith(programFilesFolder2, StringComparison.InvariantCultureIgnoreCase))
+                var assemblyFolder = AssemblyHelper.GetExecutingAssemblyPath();
+                var programFilesX86Folder = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
+                var programFilesFolder = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                if (assemblyFolder.StartsWith(programFilesX86Folder, StringComparison.InvariantCultureIgnoreCase) || assemblyFolder.StartsWith(programFilesFolder, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    var folder1 = CommonHelpers.GetScanWinProgramDataFolder();
-                    if (!Directory.Exists(folder1)) Directory.CreateDirectory(folder1);
+                    var programDataFolder = CommonHelpers.GetScanWinProgramDataFolder();
+                    if (!Directory.Exists(programDataFolder)) Directory.CreateDirectory(programDataFolder);
                     try
                     {
                         // Add Security for Access Rule
-                        var dInfo = new DirectoryInfo(folder1);
+                        var dInfo = new DirectoryInfo(programDataFolder);
                         var dSecurity = dInfo.GetAccessControl();
                         var accessRule = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow);
                         dSecurity.AddAccessRule(accessRule);
@@ -68,11 +68,11 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                         // ignored
                     }
 
-                    folder = folder1;
+                    folder = programDataFolder;
                 }
                 else
                 {
-                    folder = programDataFolder;
+                    folder = assemblyFolder;
                 }
             }
             else
@@ -275,7 +275,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
         #endregion SaveDataStore
 
-        #region ChnageFileName
+        #region ChangeFileName
 
         private void ChangeFileName(string filename, string newFilename)
         {
@@ -292,7 +292,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
             }
         }
 
-        #endregion ChnageFileName
+        #endregion ChangeFileName
 
         #region Methods
 

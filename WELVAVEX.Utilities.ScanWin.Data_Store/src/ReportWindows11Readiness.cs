@@ -17,7 +17,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 		// Per Windows 11 x64 hardware requirements
 		private const int MinOsDiskSizeGB = 64;
 		private const int MinMemoryGB = 4;
-		private const int MinClockSpeekMhz = 1000;
+		private const int MinClockSpeedMhz = 1000;
 		private const int MinLogicalCores = 2;
 		private const int RequiredAddressWidth = 64;
 		private const ushort PROCESSOR_ARCHITECTURE_X86 = 0;
@@ -56,7 +56,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 				OperatingSystem = computer.Hardware.OperatingSystem,
 				IsMinOsDiskSizeValid = (osDiskSizeInGB >= MinOsDiskSizeGB),
 				IsMinMemoryValid = (memorySizeInGB >= MinMemoryGB),
-				IsMinClockSpeedValid = (clockSpeed >= MinClockSpeekMhz),
+				IsMinClockSpeedValid = (clockSpeed >= MinClockSpeedMhz),
 				IsMinLogicalCoresValid = logicalCores >= MinLogicalCores,
 				IsAddressWidthValid = (addressWidth == RequiredAddressWidth),
 				IsCpuFamilyValid = true,

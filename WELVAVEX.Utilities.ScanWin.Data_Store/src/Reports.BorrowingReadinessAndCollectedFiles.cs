@@ -23,15 +23,15 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 _logger.LogMessage(Enums.LogTo.File, Enums.MessageLevel.Debug, "WMI_Inventory", "Saving Report: " + fileName);
 
                 // Siemens Client Borrowing
-                var computers1 = _computers.Where(w => w.HasSiemensClientLicenseBorrowing()).AsEnumerable();
+                var clientBorrowingComputers = _computers.Where(w => w.HasSiemensClientLicenseBorrowing()).AsEnumerable();
 
                 // Siemens Server Borrowing
-                var computers2 = _computers.Where(w => w.HasSiemensServerLicenseBorrowing()).AsEnumerable();
+                var serverBorrowingComputers = _computers.Where(w => w.HasSiemensServerLicenseBorrowing()).AsEnumerable();
 
                 // A registry value counts if its name is exactly "License Borrow" (case-sensitive)
                 // or starts with "borrow-" (any case). All "borrow-" entries share the label
                 // "Feature Borrow".
-                var clientLicenseBorrowing1 = computers1.OrderBy(o => o.Name).SelectMany(c =>
+                var clientLicenseBorrowing = clientBorrowingComputers.OrderBy(o => o.Name).SelectMany(c =>
                      c.RegistryKeys.Where(w => w.Name.Equals("License Borrow") || w.Name.StartsWith("borrow-", StringComparison.InvariantCultureIgnoreCase)).Select(s => new {
                          ComputerName = c.Name,
                          Feature = s.Name.StartsWith("borrow-", StringComparison.InvariantCultureIgnoreCase) ? "Feature Borrow" : s.Name,
@@ -41,7 +41,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
                 // ProductCode is parsed as a date for the expiration column. If it is null or
                 // cannot be parsed, the column is left null.
-                var serverLicenseBorrowing1 = computers2.OrderBy(o => o.Name).SelectMany(c => 
+                var serverLicenseBorrowing = serverBorrowingComputers.OrderBy(o => o.Name).SelectMany(c => 
                     c.Files.Where(w => w.Description.Equals("Get LMUTIL")).SelectMany(f =>
                         f.DecodedContents.Where(w => w.DecodedContentType.Equals("FlexLMUTIL")).Select(
                             s => new
@@ -76,11 +76,11 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 // Any() runs each deferred query, and ToList() below runs it again. A workbook is
                 // created only if at least one of the three sources has rows, but then all three
                 // sheets are written, even the empty ones.
-                if (clientLicenseBorrowing1.Any() || serverLicenseBorrowing1.Any() || licenseServerLog.Any())
+                if (clientLicenseBorrowing.Any() || serverLicenseBorrowing.Any() || licenseServerLog.Any())
                 {
                     var excelFile = new ExcelHelper(fileName, "ScanWin", "License Borrowing Report", "License Borrowing Details");
-                    excelFile.CreateSheet("Server Borrowed", "Server Licenses Borrowed", serverLicenseBorrowing1.ToList());
-                    excelFile.CreateSheet("Client Borrowing", "Client License Borrowing", clientLicenseBorrowing1.ToList());
+                    excelFile.CreateSheet("Server Borrowed", "Server Licenses Borrowed", serverLicenseBorrowing.ToList());
+                    excelFile.CreateSheet("Client Borrowing", "Client License Borrowing", clientLicenseBorrowing.ToList());
                     excelFile.CreateSheet("Client Mentions", "Client Mentions In License Server Log", licenseServerLog.ToList());
                     excelFile.Save();
                 }

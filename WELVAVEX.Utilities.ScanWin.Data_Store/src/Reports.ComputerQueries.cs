@@ -35,7 +35,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                 _logger.LogMessage(LogTo.Console, MessageLevel.Debug, "WMI_Inventory", $"Saving Report: {fullPath}");
 
                 // Create Report Data
-                var data1 = _computers
+                var statusRows = _computers
                     .OrderBy(o => o.DiscoveryName)
                     .Select(s => new
                     {
@@ -68,7 +68,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                     });
 
                 // Create Report - Scan Errors
-                var data2 = _computers.OrderBy(o => o.DiscoveryName)
+                var errorRows = _computers.OrderBy(o => o.DiscoveryName)
                     .SelectMany(c => c.Errors.Select(e => new
                     {
                         c.DiscoveryName,
@@ -81,18 +81,18 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                         Message = e.Message
                     }));
 
-                // data1 and data2 are deferred LINQ queries, so each Any() and ToList() below
-                // re-runs the ordering and projection over _computers; an empty _computers list
-                // gives no workbook, only the No Data warning.
-                if (data1.Any() || data2.Any())
+                // statusRows and errorRows are deferred LINQ queries, so each Any() and ToList()
+                // below re-runs the ordering and projection over _computers; an empty _computers
+                // list gives no workbook, only the No Data warning.
+                if (statusRows.Any() || errorRows.Any())
                 {
                     var excel = new ExcelHelper(fullPath, "ScanWin", "Scan Status Report", "Computer Scan Status");
 
                     // A sheet is added only when its query yields rows, so a workbook can hold
                     // just the status sheet, just the errors sheet, or both, but never an empty
                     // sheet.
-                    if (data1.Any()) excel.CreateSheet("Scan Status", "Computer Scan Status Report", data1.ToList(), new SheetOptions());
-                    if (data2.Any()) excel.CreateSheet("Scan Errors", "Computer Scan Errors Report", data2.ToList(), new SheetOptions());
+                    if (statusRows.Any()) excel.CreateSheet("Scan Status", "Computer Scan Status Report", statusRows.ToList(), new SheetOptions());
+                    if (errorRows.Any()) excel.CreateSheet("Scan Errors", "Computer Scan Errors Report", errorRows.ToList(), new SheetOptions());
 
                     excel.Save();
                 }
@@ -110,7 +110,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
     #endregion
 
-    #region Exchnage Instances
+    #region Exchange Instances
 
     public partial class Reports : IReports
     {

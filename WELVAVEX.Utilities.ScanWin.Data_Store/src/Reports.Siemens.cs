@@ -126,10 +126,9 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 				// value; otherwise each server entry keeps its own row.
 				var licenseServersReport = licenseServers.Where(w => w.License_Value_Type != LicenseValueType.NotDefined && !w.License_Value.Equals("ANY") && !w.License_Value.Equals("DEMO")).Select(s => new KvpReportItem { Key = s.License_Value_Type.ToString(), Value = s.License_Value }).OrderBy(o => o.Key).ThenBy(o => o.Value).Distinct();
 
-				// Despite the variable name, this feeds the Client Config File sheet. Each decoded
-				// entry of a file described as Get Client Files becomes one computer, key and
-				// value row.
-				var hardwareSummary = _computers.Where(w => w.HasFiles).SelectMany(c => c.Files.Where(w => w.Description.Equals("Get Client Files", StringComparison.InvariantCultureIgnoreCase))
+				// Each decoded entry of a file described as Get Client Files becomes one computer,
+				// key and value row.
+				var clientConfigFile = _computers.Where(w => w.HasFiles).SelectMany(c => c.Files.Where(w => w.Description.Equals("Get Client Files", StringComparison.InvariantCultureIgnoreCase))
 					.SelectMany(f => f.DecodedContents.Select(d => new ComputerKvpReportItem { Computer = c.Name, Key = d.Description, Value = d.Product })));
 
 				var environmentVariables = _computers.Where(w => w.HasEnvironmentVariables).OrderBy(o => o.Name).SelectMany(c => c.EnvironmentVariables.OrderBy(o => o.Value).Select(s => new { c.Name, Property = s.Name, Value = s.Value }));
@@ -210,7 +209,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 				report.CreateSheet("Software Installs", "Software Installs", softwareAll.ToList(), new SheetOptions());
 				report.CreateSheet("License Servers", "License Servers", licenseServers.ToList(), new SheetOptions());
 				report.CreateSheet("Configuration Summary", "Configuration Summary", licenseServersReport.ToList(), new SheetOptions());
-				report.CreateSheet("Client Config File", "Client Config File", hardwareSummary.ToList(), new SheetOptions());
+				report.CreateSheet("Client Config File", "Client Config File", clientConfigFile.ToList(), new SheetOptions());
 				report.CreateSheet("Environment Variables", "Environment Variables", environmentVariables.ToList(), new SheetOptions());
 				report.CreateSheet("Registry Keys", "Registry Keys", registryKeys.ToList(), new SheetOptions());
 				report.CreateSheet("Software Last Used", "Software Last Used", softwareLastUsed.ToList(), new SheetOptions());

@@ -259,7 +259,7 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
 
                 // Only hosts with Hyper-V enabled and at least one VM contribute rows. One row is
                 // produced per VM.
-                var query2 = from c in _computers
+                var hyperVGuests = from c in _computers
                              where c.Hardware.HyperVEnabled == true && c.VirtualMachines.Any()
                              from v in c.VirtualMachines
                              select new HardwareReportItem()
@@ -277,33 +277,33 @@ namespace WELVAVEX.Utilities.ScanWin.Data_Store
                                  Is_Discovery_Only = true
                              };
 
-                foreach (var hv in query2)
+                foreach (var guest in hyperVGuests)
                 {
                     // Virtual machines found on a Hyper-V host are matched to scanned computers by
                     // name, ignoring case. Computer_Name is never null here because the first
                     // query substitutes "Unknown". Only the first matching row is updated if two
                     // scanned computers share a name.
-                    var windows = query.Find(w => w.Computer_Name.Equals(hv.Computer_Name, StringComparison.InvariantCultureIgnoreCase));
+                    var windows = query.Find(w => w.Computer_Name.Equals(guest.Computer_Name, StringComparison.InvariantCultureIgnoreCase));
                     if (windows != null)
                     {
                         // Host-side facts overwrite the guest's own virtual flags, so a guest seen
                         // on a host is always reported as a Microsoft virtual machine with its
                         // parent host.
-                        windows.Parent_Host = hv.Parent_Host;
-                        windows.Is_Enabled = hv.Is_Enabled;
-                        windows.Is_Virtual = hv.Is_Virtual;
-                        windows.Is_Virtual_String = hv.Is_Virtual_String;
-                        windows.Virtualisation_Type = hv.Virtualisation_Type;
+                        windows.Parent_Host = guest.Parent_Host;
+                        windows.Is_Enabled = guest.Is_Enabled;
+                        windows.Is_Virtual = guest.Is_Virtual;
+                        windows.Is_Virtual_String = guest.Is_Virtual_String;
+                        windows.Virtualisation_Type = guest.Virtualisation_Type;
                         // Values the guest's own scan reported take priority. The host's install
                         // date and CPU count only fill gaps left empty by that scan.
-                        if (!windows.Windows_Install_Date.HasValue) { windows.Windows_Install_Date = hv.Windows_Install_Date; }
-                        if (!windows.CPU_Count.HasValue) { windows.CPU_Count = hv.CPU_Count; }
+                        if (!windows.Windows_Install_Date.HasValue) { windows.Windows_Install_Date = guest.Windows_Install_Date; }
+                        if (!windows.CPU_Count.HasValue) { windows.CPU_Count = guest.CPU_Count; }
                     }
                     else
                     {
                         // A VM with no scanned counterpart still appears as its own discovery-only
                         // row. Most columns are empty, and Last_Seen_Date is taken from its host.
-                        query.Add(hv);
+                        query.Add(guest);
                     }
                 }
 

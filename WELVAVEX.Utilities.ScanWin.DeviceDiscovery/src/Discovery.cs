@@ -145,7 +145,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                     // GetListOfComputers adds its devices there and returns only a success flag.
                     if (ad.GetListOfComputers())
                     {
-                        int discoveredCount = discoveredDevices.GetDiscoverdDeviceCount(DiscoverySourceType.AD);
+                        int discoveredCount = discoveredDevices.GetDiscoveredDeviceCount(DiscoverySourceType.AD);
                         _logger.LogStatistic("Computers from Active Directory", discoveredCount.ToString());
                         _logger.LogMessage(LogTo.File, MessageLevel.Verbose, "WMI_Inventory", $"{discoveredCount} computers discovered from Active Directory");
                     }
@@ -246,13 +246,13 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
             }
 
             // Get all the non-excluded computers ready for inventory
-            var computers2 = discoveredDevices.DiscoveredDevices
+            var computersToInventory = discoveredDevices.DiscoveredDevices
                 .Where(w => w.ExcludeDevice == false).OrderBy(o => o.Name);
 
             // Save AD discovered computers to the datastore
-            if (computers2.Any(x => x.DiscoverySource == DiscoverySourceType.AD))
+            if (computersToInventory.Any(x => x.DiscoverySource == DiscoverySourceType.AD))
             {
-                foreach (var computer in computers2.Where(x => x.DiscoverySource == DiscoverySourceType.AD))
+                foreach (var computer in computersToInventory.Where(x => x.DiscoverySource == DiscoverySourceType.AD))
                 {
                     // Only directory-found devices are kept in the data store; file, named and
                     // range devices are not.
@@ -262,7 +262,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
 
             // An empty list is a failure only when neither report export nor Exchange inventory is
             // requested, since those can run without any computers.
-            if (!computers2.Any() && !_options.ExportReports && !_options.ExchangeInventoryRequested)
+            if (!computersToInventory.Any() && !_options.ExportReports && !_options.ExchangeInventoryRequested)
             {
                 _logger.LogMessage(LogTo.File, MessageLevel.Error, "WMI_Inventory", "No computers discovered");
                 doNotProceed = true;
@@ -271,7 +271,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
             {
                 if (_options.InventoryRequested)
                 {
-                    int discoveredCount = computers2.Count();
+                    int discoveredCount = computersToInventory.Count();
 
                     _logger.LogMessage(LogTo.File, MessageLevel.Verbose, "WMI_Inventory", $"{discoveredCount} computers discovered");
                     _logger.LogStatistic("Computers Discovered", $"{discoveredCount}");

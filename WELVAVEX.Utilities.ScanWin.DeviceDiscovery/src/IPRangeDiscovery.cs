@@ -24,19 +24,19 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
     /// </summary>
     public class IPRangeDiscovery : IIPRangeDiscovery
     {
-        private readonly int MaxDegreeOfParralelism;
+        private readonly int MaxDegreeOfParallelism;
         private readonly ILogger _logger;
         private readonly DiscoveredDevicesModel discoveredDevices = DiscoveredDevicesModel.Instance;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="maxDegreeOfParralelism"></param>
-        public IPRangeDiscovery(int maxDegreeOfParralelism)
+        /// <param name="maxDegreeOfParallelism"></param>
+        public IPRangeDiscovery(int maxDegreeOfParallelism)
         {
             // Passed straight to ParallelOptions; -1 means no limit, and zero or below -1 makes
             // Parallel.ForEach throw.
-            MaxDegreeOfParralelism = maxDegreeOfParralelism;
+            MaxDegreeOfParallelism = maxDegreeOfParallelism;
             _logger = Serilogger.Instance;
         }
 
@@ -73,7 +73,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                 $"Checking {allIps.Count()} IPs for active devices");
 
             // Start time to measure duration
-            var sw = DateTime.UtcNow;
+            var startTime = DateTime.UtcNow;
 
             // Calculate estimated duration: 4 seconds (to get threads created) + (0.56 seconds per IP address in the range)
             var estimatedDuration = (int)(4 + (allIps.Count() * 0.56));
@@ -84,7 +84,7 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
                                $"This will take approximately {ts:h'h 'm'm 's's'}");
 
             // Try to discover devices
-            Parallel.ForEach(ipAddressRange.AsEnumerable(), new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParralelism }, ipaddress =>
+            Parallel.ForEach(ipAddressRange.AsEnumerable(), new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParallelism }, ipaddress =>
             {
                 // Several CheckIp calls run at once, so discoveredDevices.Add is reached
                 // concurrently.
@@ -92,13 +92,13 @@ namespace WELVAVEX.Utilities.ScanWin.DeviceDiscovery
             });
 
             // Calculate duration and devices per second
-            var duration = DateTime.UtcNow - sw;
+            var duration = DateTime.UtcNow - startTime;
             // Truncates rather than rounds to two decimals: 254 addresses in 60 seconds gives
             // 4.2333, logged as 4.23.
             var devicesPerSec = Math.Truncate(allIps.Count() / duration.TotalSeconds * 100) / 100;
 
             // Write duration and devices per second to log
-            var deviceCount = discoveredDevices.GetDiscoverdDeviceCount(DiscoverySourceType.IpRange);
+            var deviceCount = discoveredDevices.GetDiscoveredDeviceCount(DiscoverySourceType.IpRange);
             // This count includes every IpRange device in the shared model, not only those found
             // in this call.
             _logger.LogMessage(LogTo.File, MessageLevel.Debug, "IPRangeDiscovery",

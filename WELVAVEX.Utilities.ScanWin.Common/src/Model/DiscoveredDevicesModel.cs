@@ -38,7 +38,7 @@ namespace WELVAVEX.Utilities.ScanWin.Common.Model
             }
         }
 
-        public int GetDiscoverdDeviceCount(DiscoverySourceType source)
+        public int GetDiscoveredDeviceCount(DiscoverySourceType source)
         {
             lock (_sync)
             {
