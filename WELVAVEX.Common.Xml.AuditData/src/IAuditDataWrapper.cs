@@ -10,7 +10,7 @@ namespace WELVAVEX.Common.Xml.AuditData
     public interface IAuditDataWrapper
     {
         /// <summary>
-        /// Has no summary of its own; the shown code gives it no meaning beyond the name.
+        /// The origin of the data, written as the InstallSource attribute of the file's root.
         /// </summary>
         string InstallSource { get; set; }
 

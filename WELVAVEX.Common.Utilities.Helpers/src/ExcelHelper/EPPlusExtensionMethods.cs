@@ -38,8 +38,8 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
 
             excelImage.From.Column = columnIndex;
             excelImage.From.Row = rowIndex;
-            excelImage.From.ColumnOff = Pixel2MTU(2); //Two pixel space for better alignment
-            excelImage.From.RowOff = Pixel2MTU(2);
+            excelImage.From.ColumnOff = PixelsToEmu(2); //Two pixel space for better alignment
+            excelImage.From.RowOff = PixelsToEmu(2);
 
             // The size is fixed at 100 by 100, whatever size the source bitmap has.
             excelImage.SetSize(100, 100);
@@ -47,11 +47,10 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             return excelImage;
         }
 
-        private static int Pixel2MTU(this int pixels)
+        private static int PixelsToEmu(this int pixels)
         {
             // One pixel is 9525 EMUs at 96 DPI. For example, 2 pixels become 19050.
-            int mtus = pixels * 9525;
-            return mtus;
+            return pixels * 9525;
         }
 
         /// <summary>
@@ -69,7 +68,7 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             shape.From.Column = columnIndex;
             shape.From.Row = rowIndex;
 
-            shape.From.ColumnOff = Pixel2MTU(5); // 5 pixels off from edge
+            shape.From.ColumnOff = PixelsToEmu(5); // 5 pixels off from edge
             shape.SetSize(100, 100);
             shape.RichText.Add(text);
             return shape;

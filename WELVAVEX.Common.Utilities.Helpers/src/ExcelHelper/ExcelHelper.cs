@@ -73,9 +73,9 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
             {
                 // The resource name is the executing assembly's simple name, a dot, then the
                 // requested assembly's simple name plus ".dll".
-                var ns = Assembly.GetExecutingAssembly().FullName.Split(',')[0] +
+                var resourceName = Assembly.GetExecutingAssembly().FullName.Split(',')[0] +
                           "." + new AssemblyName(args.Name).Name + ".dll";
-                using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(ns))
+                using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
                 {
                     // Returning null lets other resolvers or the default probing handle assemblies
                     // that are not embedded.
@@ -282,8 +282,7 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
         /// </summary>
         public static string GetCellAddress(int row, int column)
         {
-            var adr = new ExcelCellAddress(row, column);
-            return adr.Address;
+            return new ExcelCellAddress(row, column).Address;
         }
 
         /// <summary>
