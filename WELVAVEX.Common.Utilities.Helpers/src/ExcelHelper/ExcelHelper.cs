@@ -395,8 +395,6 @@ namespace WELVAVEX.Common.Utilities.Helpers.ExcelHelper
 
             var type = value.GetType();
             
-            if (type == typeof(DateTime))
-                return value;
             // A boxed nullable is boxed as its underlying type or null, so these nullable checks
             // do not match once the null case has returned.
             if (type == typeof(DateTime?))
